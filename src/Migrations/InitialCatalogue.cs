@@ -31,6 +31,9 @@ public partial class InitialCatalogue : Migration
             name: "licensing_audit");
 
         migrationBuilder.DropTable(
+            name: "product_hub_license_policy");
+
+        migrationBuilder.DropTable(
             name: "schema_option");
 
         migrationBuilder.DropTable(
